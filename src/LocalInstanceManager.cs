@@ -23,7 +23,7 @@ namespace InstanceManagerPlugin {
         /// Daemon instances are stopped through their service executable on Windows only. Other
         /// instances get a soft-stop request, then a forced stop if they are still running.
         /// </summary>
-        private async Task<bool> StopInstanceAsync(LocalAMPInstance instance) {
+        public async Task<bool> StopInstanceAsync(LocalAMPInstance instance) {
             if (instance.Daemon) {
                 if (OS == SupportedOS.Windows) {
                     // Elevation is requested unless the daemon is user-managed.
