@@ -110,7 +110,10 @@ namespace InstanceManagerPlugin {
                         process.Kill();
                     }
                 }
-                catch { }
+                catch (Exception ex) {
+                    log.Warning($"Force stop failed, the instance may still be running: {ex.Message}");
+                    return false;
+                }
                 process.WaitForExit(10000);
             }
             else {
@@ -118,7 +121,7 @@ namespace InstanceManagerPlugin {
             }
 
             // Cleared and reported as success once a process was found, whether it stopped softly
-            // or by force.
+            // or by a forced stop that raised no error.
             instance.KnownProcess = null;
             return true;
         }
