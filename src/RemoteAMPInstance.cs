@@ -64,7 +64,7 @@ namespace InstanceManagerPlugin {
         private string CachedHost;
         private string CachedURL;
 
-        internal bool UpdateIfDifferentFromFrom(InstanceStatus status) {
+        internal bool UpdateIfDifferentFrom(InstanceStatus status) {
             bool diff = Running != status.Running;
             Running = status.Running;
             return diff;

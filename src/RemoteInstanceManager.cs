@@ -38,7 +38,7 @@ namespace InstanceManagerPlugin {
             bool changed = false;
             foreach (InstanceStatus status in await API.ADSModule.GetInstanceStatuses()) {
                 if (instances.TryGetValue(status.InstanceID, out RemoteAMPInstance known)) {
-                    changed |= known.UpdateIfDifferentFromFrom(status);
+                    changed |= known.UpdateIfDifferentFrom(status);
                 }
             }
             return changed;
