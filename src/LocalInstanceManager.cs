@@ -41,8 +41,8 @@ namespace InstanceManagerPlugin {
                         return false;
                     }
 
-                    log.Info($"Waiting for instance to stop...");
-                    ((Process)AMPProcess.Start(psi, null, false, false, false, false)).WaitForExit();
+                    log.Info("Waiting for instance to stop...");
+                    AMPProcess.Start(psi, null, false, false, false, false).WaitForExit();
                     instance.KnownProcess = null;
                     return true;
                 }
@@ -72,7 +72,7 @@ namespace InstanceManagerPlugin {
                 return false;
             }
 
-            log.Info($"Waiting for instance to stop...");
+            log.Info("Waiting for instance to stop...");
             // The loop runs while attempts <= 40, so up to 41 waits of 500 ms, about 20 seconds.
             int maxAttempts = 40;
             int attempts = 0;
