@@ -37,12 +37,12 @@ namespace InstanceManagerPlugin {
         private string UpdateHost() {
             // Loopback and wildcard addresses are replaced by the remote manager's host, because
             // they would point at the viewer's own machine.
-            CachedHost = (new string[] { "localhost", "0.0.0.0", "127.0.0.1", "::", "[::1]" }.Contains(BrowsableHost)) ? this.mgr.remoteHost.Host : BrowsableHost;
+            CachedHost = new string[] { "localhost", "0.0.0.0", "127.0.0.1", "::", "[::1]" }.Contains(BrowsableHost) ? this.mgr.remoteHost.Host : BrowsableHost;
             return CachedHost;
         }
 
         public override IEnumerable<PortUsage> GetPortUsage() {
-            return this.mgr.API.ADSModule.GetInstanceNetworkInfo(this.InstanceID.ToString()).UnwrapTask<IEnumerable<PortUsage>>();
+            return this.mgr.API.ADSModule.GetInstanceNetworkInfo(this.InstanceID.ToString()).UnwrapTask();
         }
 
 
@@ -54,7 +54,7 @@ namespace InstanceManagerPlugin {
 
         private string UpdateURL() {
             string host = Host;
-            if ((host.Contains(":") && !host.StartsWith("["))) {
+            if (host.Contains(":") && !host.StartsWith("[")) {
                 host = "[" + host + "]";
             }
             CachedURL = $"{Protocol}://{host}:{Port}/";
