@@ -14,23 +14,15 @@ namespace InstanceManagerPlugin {
             this.mgr = mgr;
         }
 
-        public override void InstallDaemon() {
-            return;
-        }
+        public override void InstallDaemon() { }
 
-        public override void Refresh() {
-            return;
-        }
+        public override void Refresh() { }
 
-        public override void SaveChanges() {
-            return;
-        }
+        public override void SaveChanges() { }
 
         public override bool Running { get; set; }
 
-        public override void UninstallDaemon() {
-            return;
-        }
+        public override void UninstallDaemon() { }
 
         public override IInstanceManager SourceInstanceManager => this.mgr;
 
