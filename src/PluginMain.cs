@@ -11,7 +11,7 @@ namespace InstanceManagerPlugin {
         /// <summary>
         /// Static and shared by the plugin's code. Each construction replaces it.
         /// </summary>
-        internal static IMapper mapper = null;
+        internal static IMapper mapper;
 
         public PluginMain(ILogger log, IAuditLog audit, IPlatformInfo platformInfo, IRunningTasksManager taskManager, IFeatureManager features,
             IAuthenticationProvider auth, IAMPInstanceInfo instance) {
@@ -34,10 +34,10 @@ namespace InstanceManagerPlugin {
         }
 
         public override void Init(out WebMethodsBase APIMethods) {
-            LocalInstanceManager localInstance = new LocalInstanceManager(log, audit, platform, tasks, features, auth, instance);
+            LocalInstanceManager localManager = new LocalInstanceManager(log, audit, platform, tasks, features, auth, instance);
             // This plugin exposes no web API methods of its own.
             APIMethods = null;
-            this.features.RegisterFeature<LocalInstanceManager>(localInstance);
+            this.features.RegisterFeature<LocalInstanceManager>(localManager);
         }
 
         private readonly ILogger log;
